@@ -1,12 +1,5 @@
 using UnityEngine;
 
-public enum GameState
-{
-    Init = 0,
-    Gameplay,
-    GameOver
-};
-
 public class GameplayManager : MonoBehaviour
 {
     [Header("Cached Setup")]

@@ -2,14 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
-public enum HudState
-{
-    Gameplay = 0,
-    Score_Init,
-    Score_Fill,
-    Score_Restart
-};
-
 public class Hud : MonoBehaviour
 {
     public Image m_gaugeEmitter;

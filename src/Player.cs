@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum PlayerState {Init, Gameplay}
-
 /// <summary>
 /// Runs as a two-state loop: Init waits out the respawn delay, Gameplay reads input and drives aim,
 /// movement and the hold gauge.
