@@ -194,7 +194,7 @@ public static class Scenes
 
     private static FieldInfo Field(object _target, string _field)
     {
-        return _target.GetType().GetField(_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)
+        return _target.GetType().GetField(_field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             ?? throw new ArgumentException(_target.GetType().Name + " has no field " + _field);
     }
 }

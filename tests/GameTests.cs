@@ -280,7 +280,7 @@ public class GameTests
         Assert.False(Hud.m_scoreGaugeBg.activeSelf);
         Engine.RunFrames(60);
         Assert.True(Hud.m_scoreGaugeBg.activeSelf);
-        int l_percent = l_manager.ParticlesReceived;
+        int l_percent = Mathf.RoundToInt(100f * l_manager.CurrentSuccess);
         RunUntil(() => Hud.m_state == HudState.Score_Restart, 60 + l_percent * 3 + 5);
         Assert.Equal(l_percent + "%", Hud.m_scoreGaugePercentage.text);
         Assert.True(Hud.m_buttonBack.activeSelf);
