@@ -51,7 +51,7 @@ public static class Program
     /// </summary>
     public static bool Click(string _name)
     {
-        Button l_button = Engine.Find<Button>().Find(_button => _button.gameObject.name == _name && _button.enabled && _button.gameObject.activeInHierarchy);
+        Button l_button = VisibleButtons().Find(_button => _button.gameObject.name == _name);
         if (l_button == null)
             return false;
         l_button.onClick.Invoke();
@@ -86,8 +86,12 @@ public static class Program
             }
         }
 
-        List<Button> l_buttons = Engine.Find<Button>().FindAll(_button => _button.enabled && _button.gameObject.activeInHierarchy);
-        l_text.Append("buttons:" + string.Concat(l_buttons.ConvertAll(_button => " " + _button.gameObject.name)));
+        l_text.Append("buttons:" + string.Concat(VisibleButtons().ConvertAll(_button => " " + _button.gameObject.name)));
         return l_text.ToString();
+    }
+
+    public static List<Button> VisibleButtons()
+    {
+        return Engine.Find<Button>().FindAll(_button => _button.enabled && _button.gameObject.activeInHierarchy);
     }
 }

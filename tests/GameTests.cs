@@ -34,7 +34,7 @@ public class GameTests
     private static bool IsAlive(Player _player) { return Get<PlayerState>(_player, "m_state") == PlayerState.Gameplay; }
     private static Hud Hud { get { return Engine.Find<Hud>()[0]; } }
     private static GameObject Blocker { get { return Get<GameObject>(GameplayManager.Instance.GetComponent<BlockersManager>(), "m_currentBlocker"); } }
-    private static List<string> Buttons() { return Engine.Find<Button>().FindAll(_b => _b.gameObject.activeInHierarchy).ConvertAll(_b => _b.gameObject.name); }
+    private static List<string> Buttons() { return Program.VisibleButtons().ConvertAll(_b => _b.gameObject.name); }
     private static MenuScreen Screen() { return Get<MenuScreen>(Engine.Find<TitleScreen>()[0], "m_currentScreen"); }
 
     [Fact]
