@@ -35,7 +35,7 @@ public class GameplayManager : MonoBehaviour
     /// <summary>
     /// Ratio of received to the configured maximum, e.g. 42 received out of 100 gives 0.42.
     /// </summary>
-    public float CurrentSuccess { get { return (float)m_nbParticlesReceived / (float)m_nbParticlesMax; } }
+    public float CurrentSuccess { get { return (float)m_nbParticlesReceived / m_nbParticlesMax; } }
 
     /// <summary>
     /// The first instance becomes the singleton and survives scene loads; later instances still
@@ -144,7 +144,7 @@ public class GameplayManager : MonoBehaviour
             m_bHasStarted = true;
 
         // Set HUD
-        m_hud.m_gaugeEmitter.fillAmount = (float)m_nbParticlesLeft / (float)m_nbParticlesMax;
+        m_hud.m_gaugeEmitter.fillAmount = (float)m_nbParticlesLeft / m_nbParticlesMax;
     }
 
     public void OnParticleDead()
@@ -165,7 +165,7 @@ public class GameplayManager : MonoBehaviour
         m_nbParticlesReceived++;
 
         // Set HUD
-        m_hud.m_gaugeReceiver.fillAmount = (float)m_nbParticlesReceived / (float)m_nbParticlesMax;
+        m_hud.m_gaugeReceiver.fillAmount = (float)m_nbParticlesReceived / m_nbParticlesMax;
     }
 
     public void RegisterReceiver(Receiver _receiver)
